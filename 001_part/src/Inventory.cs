@@ -369,8 +369,10 @@ public partial class Inventory : NetworkBehaviour
                                 itemInView.charge = pickUpAmount;
                                 overflow = charge - pickUpAmount;
                             }
+                            // The overflow is dropped as the same item, named as DropItem spells it
+                            // ("AlmondWater" as "Almond Water").
                             if (overflow > 0)
-                                DropItem(int.Parse(Mathf.Floor(overflow).ToString()), "CURRENT ITEM", false);
+                                DropItem(int.Parse(Mathf.Floor(overflow).ToString()), System.Text.RegularExpressions.Regex.Replace(itemInView.itemName.ToString(), "(?<=[a-z])(?=[A-Z])", " "), false);
 
                             // If it's the flashlight and we're already at 100%
                             if (itemInView.itemName == Items.Flashlight && ThingsInInventory.flashlightBattery == 100)

@@ -10,7 +10,7 @@ namespace UnityEngine.AddressableAssets.Android
     /// displayed provider name.
     /// </summary>
     [DisplayName("Play Asset Delivery Provider")]
-    public class PlayAssetDeliveryAssetBundleProvider : AssetBundleProvider
+    public class PlayAssetDeliveryAssetBundleProvider : AssetBundleProvider, IUpdateReceiver
     {
         /// <summary>
         /// Receives unscaled frame time each update; the body performs no work.

@@ -11,10 +11,12 @@ namespace Unity.LiveCapture.Internal
     {
         public static void RegisterProperty(UnityEngine.Object driver, UnityEngine.Object target, string propertyPath)
         {
+            UnityEngine.DrivenPropertyManager.RegisterProperty(driver, target, propertyPath);
         }
 
         public static void UnregisterProperties(UnityEngine.Object driver)
         {
+            UnityEngine.DrivenPropertyManager.UnregisterProperties(driver);
         }
     }
 

@@ -1,0 +1,6 @@
+using Fusion;
+
+public class SoundSyncer : NetworkBehaviour
+{
+    public bool canAttack = true;
+}
