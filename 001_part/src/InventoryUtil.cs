@@ -57,16 +57,17 @@ public class InventoryUtil : NetworkBehaviour
     }
 
     /// <summary>
-    /// Saves the inventory to the account in the format Inventory reads at start.
+    /// Saves the inventory to the account in the format Inventory reads at start, at the end of
+    /// the frame, once the caller has finished changing it.
     /// </summary>
     public IEnumerator SyncInventorySilently()
     {
+        yield return CommonVars.oneFrame;
         AccountInfo.inventory = string.Join("&",
             weapons.Get(Items.Flashlight) == 1 ? flashlightBattery : 0,
             weapons.Get(Items.SquirtGun),
             items.Get(Items.AlmondWater),
             items.Get(Items.GreasyMarshmallows),
             items.Get(Items.HealthKit));
-        yield break;
     }
 }
