@@ -49,9 +49,8 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
-        public Bounds bounds => new(transform.position + center, size);
+        public Bounds bounds => new(transform.position, size);
     }
 
     public class BoxCollider : Collider { }
@@ -81,7 +80,7 @@ namespace UnityEngine
             Hits(start, end - start, (end - start).magnitude, layerMask).Any();
     }
 
-    public enum KeyCode { None, E, H, Q, Tab }
+    public enum KeyCode { E, H, Q, Tab }
 
     public static class Input
     {
@@ -97,7 +96,7 @@ namespace UnityEngine
         internal static void Clear() { down.Clear(); scroll = 0; }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {
@@ -134,7 +133,6 @@ namespace UnityEngine
         readonly Dictionary<string, Color> colors = new();
         readonly HashSet<string> keywords = new();
         public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.GetValueOrDefault(name);
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
         public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);

@@ -137,7 +137,7 @@ public class GameTests
         Do(host, "wait 2");
         Assert.False(Get<bool>(Inv, "attackCooldown"));
         Do(host, "scroll up");
-        Assert.True(Inv.flashlightLight.activeSelf);
+        Assert.True(Inv.flashlightLight.activeSelf && Inv.flashlightVisual.GetComponent<Renderer>().material.IsKeywordEnabled("_EMISSION"));
         Do(host, "press E");
         Assert.False(Inv.flashlightLight.activeSelf);
         Do(host, "press E");
