@@ -29,8 +29,11 @@ namespace UnityEngine
             foreach (var c in map.Values.OfType<Component>())
                 for (var t = c.GetType(); t != typeof(Component); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (f.GetValue(c) is Object o && map.TryGetValue(o, out var m)) f.SetValue(c, m);
-                        else if (f.GetValue(c) is Fusion.INetworkState s) f.SetValue(c, s.Copy());
+                        switch (f.GetValue(c))
+                        {
+                            case Object o when map.TryGetValue(o, out var m): f.SetValue(c, m); break;
+                            case Fusion.INetworkState s: f.SetValue(c, s.Copy()); break;
+                        }
             foreach (var b in copy.GetComponentsInChildren<MonoBehaviour>()) Engine.Awake(b);
             return (T)map[original];
         }

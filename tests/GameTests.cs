@@ -269,12 +269,10 @@ public class GameTests
         Assert.Equal("Car (player)", UIStuff.actionText.text);
         Do(host, "move 21 0 0", "look Locked Exit");
         Assert.Equal("Door", UIStuff.actionText.text);
-        Wall(new Vector3(21, 1, 1), new Vector3(2, 3, 0.1f));
+        GameScene.Wall(new Vector3(21, 1, 1), new Vector3(2, 3, 0.1f));
         Do(host, "look Locked Exit");
         Assert.Equal("", UIStuff.actionText.text);
     }
-
-    static void Wall(Vector3 position, Vector3 size) => GameScene.Wall(position, size);
 
     [Fact]
     public void CapacityPartialStacksAndOverflow()
@@ -353,9 +351,9 @@ public class GameTests
         var host = Play("50&0&3&0&0");
         Do(host, "move 42 0 0", "press Tab", "click Almond Water", "type 1", "click Drop");
         Assert.Equal(new Vector3(43, 1, 0).ToString(), World("Almond Water(Clone)").transform.position.ToString());
-        Wall(new Vector3(43, 0.5f, 0), new Vector3(0.2f, 3, 3));
-        Wall(new Vector3(41, 0.5f, 0), new Vector3(0.2f, 3, 3));
-        Wall(new Vector3(42, 0.5f, -1), new Vector3(3, 3, 0.2f));
+        GameScene.Wall(new Vector3(43, 0.5f, 0), new Vector3(0.2f, 3, 3));
+        GameScene.Wall(new Vector3(41, 0.5f, 0), new Vector3(0.2f, 3, 3));
+        GameScene.Wall(new Vector3(42, 0.5f, -1), new Vector3(3, 3, 0.2f));
         Do(host, "click Drop");
         Assert.Equal(LangStrings.NoDropSpaceAlert, Notification);
         Assert.Equal("2", UIStuff.almondWaterAmountText.text);
