@@ -81,6 +81,9 @@ public class GameTests
         Do(host, "scroll down");
         Assert.Equal(Items.Knife, Equipped);
         Assert.False(Inv.flashlightLight.activeSelf);
+        Do(host, "press Q", "press Q");
+        Assert.Equal(Items.SquirtGun, CommonVars.ourCurrentWeapon);
+        Assert.False(Inv.flashlightLight.activeSelf || Inv.flashlightVisual.activeSelf);
     }
 
     [Fact]
@@ -389,6 +392,8 @@ public class GameTests
         Assert.Contains(other.playerSkin.triggers, t => t == "attack1" || t == "attack2");
         Assert.StartsWith("swoosh", other.GetComponent<RandomSoundPlayer2000>().source.clip.name);
         Assert.False(Get<bool>(other, "attackCooldown"));
+        Call(other, "RPC_UpdateVisualBasedOnEquippedWeapon", Items.Flashlight, (NetworkBool)false);
+        Assert.True(other.flashlightVisual.activeSelf);
         Call(other, "RPC_DoAnimation", "Almond Water");
         Assert.DoesNotContain("drink", other.playerSkin.triggers);
         Call(other, "RPC_DoAnimation", "Pick Item");

@@ -133,6 +133,7 @@ public partial class Inventory : NetworkBehaviour
         cameraTran = transform.Find("Camera Root/Look Root/Player Camera");
         swooshSource = GetComponent<RandomSoundPlayer2000>();
         eye = GetComponent<Eye>();
+        ThingsInInventory = GetComponent<InventoryUtil>();
 
         // Set waits
         fistsCooldownAmount = new WaitForSeconds(1.5f);
@@ -146,8 +147,6 @@ public partial class Inventory : NetworkBehaviour
 
         if (Object.HasInputAuthority)
         {
-            ThingsInInventory = GetComponent<InventoryUtil>();
-
             //Total Chips
             UIStuff.totalChipsText.text = CommonVars.ourPlayer.score.ToString("N0");
 
@@ -1153,9 +1152,10 @@ public partial class Inventory : NetworkBehaviour
     {
         switch (visual)
         {
-            // Switching to fists or the knife always puts the lamp out, and if it was lit, Smilers
-            // stop attacking.
+            // Switching to fists, the squirt gun or the knife always puts the lamp out, and if it
+            // was lit, Smilers stop attacking.
             case Items.Fists:
+            case Items.SquirtGun:
                 CommonVars.ourCurrentWeapon = visual;
 
                 flashlightLight.SetActive(false);
