@@ -123,7 +123,7 @@ public partial class Inventory : NetworkBehaviour
     {
         playerSkin = GetComponent<CharacterCustomizationHandler>().myAnimator;
 
-        // Get c0mponents
+        // Get components
         flashlightLight = flashlightVisual.transform.GetChild(0).gameObject;
         flashlightSource = flashlightVisual.GetComponent<AudioSource>();
         flashlightMat = flashlightVisual.GetComponent<Renderer>().material;
@@ -531,8 +531,6 @@ public partial class Inventory : NetworkBehaviour
                                     for (freeSeat = 1; freeSeat <= itemInView.seats.Length; freeSeat++)
                                         if (freeSeat < itemInView.seats.Length && itemInView.seats[freeSeat].childCount == 2)
                                             break;
-                                        else
-                                            continue;
 
                                     if (freeSeat <= itemInView.seats.Length - 1)
                                     {
@@ -865,7 +863,7 @@ public partial class Inventory : NetworkBehaviour
         }
 
         Vector3 dropLocation = new Vector3();
-        Vector3 position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+        Vector3 position = transform.position;
         // This tries in front, then right, then left, then behind, using the first direction with
         // no dropBlockables within one unit; if all four are blocked, nothing is dropped.
         if (Physics.Linecast(position, position + transform.forward, dropBlockables))
@@ -1236,7 +1234,7 @@ public partial class Inventory : NetworkBehaviour
                             swooshSource.JustPlayAt(Random.Range(1, 6), 1);
                             break;
                         case 2:
-                            swooshSource.source.volume = 0.2f * 3; ;
+                            swooshSource.source.volume = 0.2f * 3;
                             playerSkin.SetTrigger("attack2");
                             swooshSource.JustPlayAt(Random.Range(6, 12), 1);
                             break;
