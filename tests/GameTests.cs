@@ -5,7 +5,7 @@ using Gateway.Contracts;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The jobs G1–G13 on the example's scene, then the rules they rest on.</summary>
+/// <summary>The game's jobs on the example's scene, then the rules they rest on.</summary>
 public class GameTests
 {
     const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -47,7 +47,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G1_SavedInventoryFillsTheHud()
+    public void SavedInventoryFillsTheHud()
     {
         Play("42&1&2&3&4");
         Assert.Equal(1, Util.weapons.Get(Items.SquirtGun));
@@ -57,7 +57,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G2_BackpackOpensAndClosesButNotOverTheQuestion()
+    public void BackpackOpensAndClosesButNotOverTheQuestion()
     {
         var host = Play();
         UIStuff.emotePanel.SetActive(true);
@@ -72,7 +72,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G3_SwitchKeyAndWheelCycleTheWeapons()
+    public void SwitchKeyAndWheelCycleTheWeapons()
     {
         var host = Play("50&1&0&0&0");
         Do(host, "press Q", "scroll up");
@@ -87,7 +87,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G4_LookingAtAnItemOutlinesItAndNamesIt()
+    public void LookingAtAnItemOutlinesItAndNamesIt()
     {
         var host = Play();
         Do(host, "look Almond Water");
@@ -101,7 +101,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G5_PickingUpAStackAddsItAndSavesTheInventory()
+    public void PickingUpAStackAddsItAndSavesTheInventory()
     {
         var host = Play();
         Do(host, "look Almond Water", "press E");
@@ -112,7 +112,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G6_TerminalDoorVehicleAndHorn()
+    public void TerminalDoorVehicleAndHorn()
     {
         var host = Play();
         Do(host, "move 15 0 0", "look Office Terminal", "press E");
@@ -132,7 +132,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G7_KnifeCoolsDownAndTheFlashlightTogglesItsLamp()
+    public void KnifeCoolsDownAndTheFlashlightTogglesItsLamp()
     {
         var host = Play();
         Do(host, "scroll up", "press E");
@@ -148,7 +148,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G8_AnEmptyBatteryTakesTheFlashlightAway()
+    public void AnEmptyBatteryTakesTheFlashlightAway()
     {
         var host = Play("1&0&0&0&0");
         Do(host, "scroll down", "wait 3");
@@ -160,7 +160,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G9_ItemInfoAndItsDropCap()
+    public void ItemInfoAndItsDropCap()
     {
         var host = Play("64&0&5&0&0");
         Do(host, "press Tab", "click Flashlight");
@@ -170,7 +170,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G10_UsingItemsHealsEquipsAndDrugs()
+    public void UsingItemsHealsEquipsAndDrugs()
     {
         var host = Play("50&0&1&1&1");
         Me.hp = 90;
@@ -190,7 +190,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G11_DroppingSpawnsTheItemAndRemovesIt()
+    public void DroppingSpawnsTheItemAndRemovesIt()
     {
         var host = Play("50&0&3&0&0");
         Do(host, "press Tab", "click Almond Water", "type 9", "click Drop");
@@ -203,7 +203,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G12_HeldItemsSitOnTheHandsAndSkinsFollowAfterASecond()
+    public void HeldItemsSitOnTheHandsAndSkinsFollowAfterASecond()
     {
         AccountInfo.knifeSkin = "Gold Knife";
         var host = Play();
@@ -216,7 +216,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G13_SmilersNearALitLampAttackInTheDarkUntilThePlayerLeaves()
+    public void SmilersNearALitLampAttackInTheDarkUntilThePlayerLeaves()
     {
         var host = Play();
         var smiler = Object.FindObjectOfType<Entity>();

@@ -13,7 +13,7 @@ using Xunit;
 
 public class PartsTests
 {
-    [Fact] // A1
+    [Fact]
     public void ProviderIsShownByItsNameAndTakesTheFrameTime()
     {
         var type = typeof(PlayAssetDeliveryAssetBundleProvider).Assembly.GetTypes()
@@ -23,7 +23,7 @@ public class PartsTests
         ((IUpdateReceiver)provider).Update(0.016f);
     }
 
-    [Fact] // L1
+    [Fact]
     public void DrivenPropertiesReachTheEngine()
     {
         var driver = new GameObject("Driver");
@@ -36,7 +36,7 @@ public class PartsTests
         Assert.False(DrivenPropertyManager.driven.ContainsKey(driver));
     }
 
-    [Fact] // L2
+    [Fact]
     public void ResetFrameTimingReachesTheDirector()
     {
         PlayableDirector.lastFrameTimingReset = null;
